@@ -161,6 +161,22 @@ namespace BioBridgeSDKLib
         [DispId(-512)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         public virtual extern void set_Font([In][MarshalAs(UnmanagedType.Interface)][ComAliasName("stdole.IFontDisp")] ref stdole.IFontDisp Value);
+
+        public virtual extern event IBioBridgeSDKEvents_OnActivateEventHandler OnActivate;
+
+        public virtual extern event IBioBridgeSDKEvents_OnClickEventHandler OnClick;
+
+        public virtual extern event IBioBridgeSDKEvents_OnCreateEventHandler OnCreate;
+
+        public virtual extern event IBioBridgeSDKEvents_OnDblClickEventHandler OnDblClick;
+
+        public virtual extern event IBioBridgeSDKEvents_OnDestroyEventHandler OnDestroy;
+
+        public virtual extern event IBioBridgeSDKEvents_OnDeactivateEventHandler OnDeactivate;
+
+        public virtual extern event IBioBridgeSDKEvents_OnKeyPressEventHandler OnKeyPress;
+
+        public virtual extern event IBioBridgeSDKEvents_OnPaintEventHandler OnPaint;
     }
 
     [Guid("BE82A6EB-DB7E-4A79-BACD-7DB7FDDDFDFB")]
@@ -179,6 +195,13 @@ namespace BioBridgeSDKLib
         [DispId(-512)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void set_Font([In][MarshalAs(UnmanagedType.Interface)][ComAliasName("stdole.IFontDisp")] ref stdole.IFontDisp Value);
+    }
+
+    [Guid("BE82A6EB-DB7E-4A79-BACD-7DB7FDDDFDFB")]
+    [CoClass(typeof(BioBridgeSDKClass))]
+    [ComImport]
+    public interface BioBridgeSDK : IBioBridgeSDK, IBioBridgeSDKEvents_Event
+    {
     }
 
     [Guid("C33ACC2D-CEBA-4DDF-A773-32E875791C4F")]
@@ -215,6 +238,20 @@ namespace BioBridgeSDKLib
         [DispId(208)]
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
         void OnPaint();
+    }
+
+    [TypeLibType(TypeLibTypeFlags.FHidden)]
+    [ComVisible(false)]
+    public interface IBioBridgeSDKEvents_Event
+    {
+        event IBioBridgeSDKEvents_OnActivateEventHandler OnActivate;
+        event IBioBridgeSDKEvents_OnClickEventHandler OnClick;
+        event IBioBridgeSDKEvents_OnCreateEventHandler OnCreate;
+        event IBioBridgeSDKEvents_OnDblClickEventHandler OnDblClick;
+        event IBioBridgeSDKEvents_OnDestroyEventHandler OnDestroy;
+        event IBioBridgeSDKEvents_OnDeactivateEventHandler OnDeactivate;
+        event IBioBridgeSDKEvents_OnKeyPressEventHandler OnKeyPress;
+        event IBioBridgeSDKEvents_OnPaintEventHandler OnPaint;
     }
 
     [ComVisible(false)]
