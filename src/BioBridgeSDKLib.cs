@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.ComTypes;
 
 namespace BioBridgeSDKLib
 {
@@ -133,6 +136,104 @@ namespace BioBridgeSDKLib
         }
     }
 
+    /// <summary>
+    /// The runtime creates this once for each control, with the control as its argument, and hands
+    /// it every handler added to or removed from IBioBridgeSDKEvents_Event. Each handler gets a sink
+    /// of its own, advised on the control's connection point for IBioBridgeSDKEvents.
+    /// </summary>
+    internal sealed class IBioBridgeSDKEvents_EventProvider : IBioBridgeSDKEvents_Event
+    {
+        private readonly IConnectionPointContainer m_ConnectionPointContainer;
+        private readonly List<IBioBridgeSDKEvents_SinkHelper> m_aEventSinkHelpers;
+        private IConnectionPoint m_ConnectionPoint;
+
+        public IBioBridgeSDKEvents_EventProvider(object control)
+        {
+            this.m_ConnectionPointContainer = (IConnectionPointContainer)control;
+            this.m_aEventSinkHelpers = new List<IBioBridgeSDKEvents_SinkHelper>();
+        }
+
+        public event IBioBridgeSDKEvents_OnActivateEventHandler OnActivate
+        {
+            add { this.Add(sink => sink.m_OnActivateDelegate = value); }
+            remove { this.Remove(value, sink => sink.m_OnActivateDelegate); }
+        }
+
+        public event IBioBridgeSDKEvents_OnClickEventHandler OnClick
+        {
+            add { this.Add(sink => sink.m_OnClickDelegate = value); }
+            remove { this.Remove(value, sink => sink.m_OnClickDelegate); }
+        }
+
+        public event IBioBridgeSDKEvents_OnCreateEventHandler OnCreate
+        {
+            add { this.Add(sink => sink.m_OnCreateDelegate = value); }
+            remove { this.Remove(value, sink => sink.m_OnCreateDelegate); }
+        }
+
+        public event IBioBridgeSDKEvents_OnDblClickEventHandler OnDblClick
+        {
+            add { this.Add(sink => sink.m_OnDblClickDelegate = value); }
+            remove { this.Remove(value, sink => sink.m_OnDblClickDelegate); }
+        }
+
+        public event IBioBridgeSDKEvents_OnDestroyEventHandler OnDestroy
+        {
+            add { this.Add(sink => sink.m_OnDestroyDelegate = value); }
+            remove { this.Remove(value, sink => sink.m_OnDestroyDelegate); }
+        }
+
+        public event IBioBridgeSDKEvents_OnDeactivateEventHandler OnDeactivate
+        {
+            add { this.Add(sink => sink.m_OnDeactivateDelegate = value); }
+            remove { this.Remove(value, sink => sink.m_OnDeactivateDelegate); }
+        }
+
+        public event IBioBridgeSDKEvents_OnKeyPressEventHandler OnKeyPress
+        {
+            add { this.Add(sink => sink.m_OnKeyPressDelegate = value); }
+            remove { this.Remove(value, sink => sink.m_OnKeyPressDelegate); }
+        }
+
+        public event IBioBridgeSDKEvents_OnPaintEventHandler OnPaint
+        {
+            add { this.Add(sink => sink.m_OnPaintDelegate = value); }
+            remove { this.Remove(value, sink => sink.m_OnPaintDelegate); }
+        }
+
+        private void Add(Action<IBioBridgeSDKEvents_SinkHelper> attach)
+        {
+            lock (this.m_aEventSinkHelpers)
+            {
+                if (this.m_ConnectionPoint == null)
+                {
+                    Guid iid = typeof(IBioBridgeSDKEvents).GUID;
+                    this.m_ConnectionPointContainer.FindConnectionPoint(ref iid, out this.m_ConnectionPoint);
+                }
+                IBioBridgeSDKEvents_SinkHelper sink = new IBioBridgeSDKEvents_SinkHelper();
+                this.m_ConnectionPoint.Advise(sink, out sink.m_dwCookie);
+                attach(sink);
+                this.m_aEventSinkHelpers.Add(sink);
+            }
+        }
+
+        /// <summary>
+        /// A null handler matches no sink: the sinks of the other events hold null in this field.
+        /// </summary>
+        private void Remove(Delegate handler, Func<IBioBridgeSDKEvents_SinkHelper, Delegate> field)
+        {
+            lock (this.m_aEventSinkHelpers)
+            {
+                int index = this.m_aEventSinkHelpers.FindIndex(sink => handler != null && field(sink) == handler);
+                if (index >= 0)
+                {
+                    this.m_ConnectionPoint.Unadvise(this.m_aEventSinkHelpers[index].m_dwCookie);
+                    this.m_aEventSinkHelpers.RemoveAt(index);
+                }
+            }
+        }
+    }
+
     [Guid("D897BABB-38EF-417E-B7AC-477294D0772E")]
     [TypeLibType(TypeLibTypeFlags.FCanCreate | TypeLibTypeFlags.FControl)]
     [ClassInterface(ClassInterfaceType.None)]
@@ -240,6 +341,7 @@ namespace BioBridgeSDKLib
         void OnPaint();
     }
 
+    [ComEventInterface(typeof(IBioBridgeSDKEvents), typeof(IBioBridgeSDKEvents_EventProvider))]
     [TypeLibType(TypeLibTypeFlags.FHidden)]
     [ComVisible(false)]
     public interface IBioBridgeSDKEvents_Event
