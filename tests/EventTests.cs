@@ -11,12 +11,9 @@ namespace BioBridgeSDKLib.Tests
 
         private object[] RaiseAll()
         {
-            for (int dispId = 201; dispId <= 208; dispId++)
+            foreach (int dispId in new[] { 201, 202, 203, 204, 205, 206, 208 })
             {
-                if (dispId != 207)
-                {
-                    this.control.Raise(dispId);
-                }
+                this.control.Raise(dispId);
             }
             return this.control.Raise(207, (short)'a');
         }
