@@ -56,7 +56,6 @@ namespace BioBridgeSDKLib
             if (onActivateDelegate != null)
             {
                 onActivateDelegate();
-                return;
             }
         }
 
@@ -66,7 +65,6 @@ namespace BioBridgeSDKLib
             if (onClickDelegate != null)
             {
                 onClickDelegate();
-                return;
             }
         }
 
@@ -76,7 +74,6 @@ namespace BioBridgeSDKLib
             if (onCreateDelegate != null)
             {
                 onCreateDelegate();
-                return;
             }
         }
 
@@ -86,7 +83,6 @@ namespace BioBridgeSDKLib
             if (onDblClickDelegate != null)
             {
                 onDblClickDelegate();
-                return;
             }
         }
 
@@ -96,7 +92,6 @@ namespace BioBridgeSDKLib
             if (onDestroyDelegate != null)
             {
                 onDestroyDelegate();
-                return;
             }
         }
 
@@ -106,7 +101,6 @@ namespace BioBridgeSDKLib
             if (onDeactivateDelegate != null)
             {
                 onDeactivateDelegate();
-                return;
             }
         }
 
@@ -121,7 +115,6 @@ namespace BioBridgeSDKLib
             if (onKeyPressDelegate != null)
             {
                 onKeyPressDelegate(ref Key);
-                return;
             }
         }
 
@@ -131,7 +124,6 @@ namespace BioBridgeSDKLib
             if (onPaintDelegate != null)
             {
                 onPaintDelegate();
-                return;
             }
         }
     }
